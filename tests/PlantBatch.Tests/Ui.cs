@@ -1,0 +1,53 @@
+namespace PlantBatch.Tests
+{
+    /// <summary>
+    /// Answers windows as a user would: waits, inside whatever message loop is running, for an open
+    /// form that matches, then acts on it.
+    /// </summary>
+    internal static class Ui
+    {
+        /// <summary>Acts once on the first visible open form that matches; call before the code that opens it.</summary>
+        public static Timer WhenOpen(Func<Form, bool> match, Action<Form> act)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (_, _) =>
+            {
+                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+                if (form == null) return;
+                timer.Stop();
+                act(form);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>Clicks the button whose text is <paramref name="text"/> (ampersands ignored) anywhere in the control.</summary>
+        public static void Press(Control root, string text)
+        {
+            var button = All(root).OfType<Button>().First(b => b.Text.Replace("&", "") == text);
+            button.PerformClick();
+        }
+
+        /// <summary>Every control under root, depth first.</summary>
+        public static IEnumerable<Control> All(Control root)
+        {
+            foreach (Control child in root.Controls)
+            {
+                yield return child;
+                foreach (var grandChild in All(child)) yield return grandChild;
+            }
+        }
+
+        /// <summary>Runs the message loop until the condition holds or the time runs out; returns the condition.</summary>
+        public static bool Pump(Func<bool> condition, int milliseconds = 10000)
+        {
+            var end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return condition();
+        }
+    }
+}

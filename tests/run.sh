@@ -1,0 +1,9 @@
+#!/bin/bash
+# Builds the program, its stand-ins and the tests, then runs the tests under Mono and Xvfb.
+# Extra arguments go to the xunit console runner (for example: -class PlantBatch.Tests.StartTests).
+set -e
+cd "$(dirname "$0")/.."
+dotnet build tests/PlantBatch.Tests/PlantBatch.Tests.csproj -nologo -v q
+export PATH="$PWD/stubs/Windows:$PATH" MONO_IOMAP=all
+exec xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+  tests/PlantBatch.Tests/bin/Debug/PlantBatch.Tests.dll -parallel none "$@"
