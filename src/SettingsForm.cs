@@ -66,12 +66,12 @@ public partial class SettingsForm : XtraFormWithHelpButton
 	private void LoadSettings()
 	{
 		var autoCADVersion = PlantBatchSettings.AutoCADVersion;
-		_v2027RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2027;
-		_v2022RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2022;
-		_v2023RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2023;
-		_v2024RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2024;
-		_v2025RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2025;
-		_v2026RadioBtn.Checked = autoCADVersion == AutoCADVersion.V2026;
+		_v2027RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2027;
+		_v2022RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2022;
+		_v2023RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2023;
+		_v2024RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2024;
+		_v2025RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2025;
+		_v2026RadioBtn.Checked = autoCADVersion == AutoCADVersion.v2026;
 
 		_chkNoCompletionDialog.Checked = BatchConfigurationStorage.NoCompletionDialog;
 
@@ -109,13 +109,13 @@ public partial class SettingsForm : XtraFormWithHelpButton
 	/// </summary>
 	private AutoCADVersion GetSelectedAutoCADVersion()
 	{
-		if (_v2026RadioBtn.Checked) return AutoCADVersion.V2026;
-		if (_v2025RadioBtn.Checked) return AutoCADVersion.V2025;
-		if (_v2024RadioBtn.Checked) return AutoCADVersion.V2024;
-		if (_v2023RadioBtn.Checked) return AutoCADVersion.V2023;
-		if (_v2022RadioBtn.Checked) return AutoCADVersion.V2022;
-		if (_v2027RadioBtn.Checked) return AutoCADVersion.V2027;
-		return AutoCADVersion.V2026;
+		if (_v2026RadioBtn.Checked) return AutoCADVersion.v2026;
+		if (_v2025RadioBtn.Checked) return AutoCADVersion.v2025;
+		if (_v2024RadioBtn.Checked) return AutoCADVersion.v2024;
+		if (_v2023RadioBtn.Checked) return AutoCADVersion.v2023;
+		if (_v2022RadioBtn.Checked) return AutoCADVersion.v2022;
+		if (_v2027RadioBtn.Checked) return AutoCADVersion.v2027;
+		return AutoCADVersion.v2026;
 	}
 
 	#endregion

@@ -4,7 +4,7 @@ using System.IO;
 using FenroNor.PlantToolLogger;
 using FenroNor.PlantToolResources.Resources;
 
-using AcPlantCommon;
+using FenroNor.AcPlantCommon;
 
 using log4net;
 

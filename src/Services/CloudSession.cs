@@ -174,7 +174,7 @@ internal sealed class CloudSession : IAsyncDisposable
             CloudCliConsole.Close(_appId);
         }
 
-        return ValueTask.CompletedTask;
+        return default;
     }
 }
 
