@@ -5,5 +5,7 @@ set -e
 cd "$(dirname "$0")/.."
 dotnet build tests/PlantBatch.Tests/PlantBatch.Tests.csproj -nologo -v q
 export PATH="$PWD/stubs/Windows:$PATH" MONO_IOMAP=all
-exec xvfb-run -a mono "$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+packages=$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")
+export TMP="${TMPDIR:-/tmp}"
+exec xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
   tests/PlantBatch.Tests/bin/Debug/PlantBatch.Tests.dll -parallel none "$@"

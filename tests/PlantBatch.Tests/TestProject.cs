@@ -13,14 +13,14 @@ namespace PlantBatch.Tests
     {
         /// <summary>
         /// drawingsByDcf maps a database file name (ProcessPower.dcf, Piping.dcf, Ortho.dcf, Iso.dcf)
-        /// to the drawing names made in it; each drawing file is written empty under the folder "Dwg".
+        /// to the drawing names made in it; each drawing file is written empty under the category's folder
+        /// (PID, 3D, Ortho or Iso, by the database), which is also the folder row's name.
         /// An Iso.dcf drawing gets isotype "Fab" and linenumber "L-&lt;index&gt;".
         /// Returns the project .xml path.
         /// </summary>
         public static string Create(string name, IDictionary<string, string[]> drawingsByDcf, string? slnkElement = null)
         {
             var dir = Path.Combine(Path.GetTempPath(), "PlantBatchTests", name + "_" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            Directory.CreateDirectory(Path.Combine(dir, "Dwg"));
             var xml = Path.Combine(dir, name + ".xml");
             File.WriteAllText(xml, $"<Project><ProjectName>{name}</ProjectName></Project>");
             if (slnkElement != null)
@@ -30,21 +30,28 @@ namespace PlantBatch.Tests
             return xml;
         }
 
+        private static readonly Dictionary<string, string> Folders = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["ProcessPower.dcf"] = "PID", ["Piping.dcf"] = "3D", ["Ortho.dcf"] = "Ortho", ["Iso.dcf"] = "Iso"
+        };
+
         private static void WriteDcf(string dcf, string dir, string[] drawings, bool iso)
         {
             using var connection = new SQLiteConnection($"Data Source={dcf}");
             connection.Open();
             Execute(connection, "CREATE TABLE PnPDrawings (PnPDrawingGuid TEXT, PnPParentGuid TEXT, PnPType TEXT, [Dwg Name] TEXT, Title TEXT, [Path] TEXT, PnPRelativePath TEXT, PnPUnc TEXT)");
             Execute(connection, "CREATE TABLE PnPDrawingCustomProperties (PnPDrawingGuid TEXT, Name TEXT, Value TEXT)");
+            var folder = Folders[Path.GetFileName(dcf)];
+            Directory.CreateDirectory(Path.Combine(dir, folder));
             var folderGuid = Guid.NewGuid().ToString();
-            Execute(connection, "INSERT INTO PnPDrawings VALUES (@p0, NULL, 'Folder', 'Dwg', 'Dwg', NULL, 'Dwg', NULL)", folderGuid);
+            Execute(connection, "INSERT INTO PnPDrawings VALUES (@p0, NULL, 'Folder', @p1, @p1, NULL, @p1, NULL)", folderGuid, folder);
             for (var i = 0; i < drawings.Length; i++)
             {
                 var guid = Guid.NewGuid().ToString();
-                var file = Path.Combine(dir, "Dwg", drawings[i] + ".dwg");
+                var file = Path.Combine(dir, folder, drawings[i] + ".dwg");
                 File.WriteAllText(file, "");
                 Execute(connection, "INSERT INTO PnPDrawings VALUES (@p0, @p1, 'Dwg', @p2, @p3, @p4, @p5, NULL)",
-                    guid, folderGuid, drawings[i] + ".dwg", drawings[i], file, "Dwg\\" + drawings[i] + ".dwg");
+                    guid, folderGuid, drawings[i] + ".dwg", drawings[i], file, folder + "\\" + drawings[i] + ".dwg");
                 if (iso)
                 {
                     Execute(connection, "INSERT INTO PnPDrawingCustomProperties VALUES (@p0, 'isotype', 'Fab')", guid);
