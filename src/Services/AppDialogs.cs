@@ -415,7 +415,7 @@ public static class AppDialogs
 		[
 			string.Format(
 				provider: CultureInfo.CurrentCulture,
-				format: PlantToolsResources.Msg_NoDrawingSelected_Content0,
+				format: PlantToolsResources.Msg_DrawingsNotFound_Content0,
 				Environment.NewLine + missingTargetsText)
 		];
 

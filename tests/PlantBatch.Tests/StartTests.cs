@@ -61,8 +61,7 @@ namespace PlantBatch.Tests
             try
             {
                 Assert.NotNull(window);
-                Assert.Contains("PlantBatch", window!.Value.Name);
-                Assert.Contains(".NET Framework", window.Value.Name);
+                Assert.Contains("(AutoCAD 2027, .NET Framework", window!.Value.Name);
                 Assert.Contains("[Base Initialize] - PlantBatch ... start", File.ReadAllText(Path.Combine(folder, "PlantBatch.log")));
             }
             finally
@@ -72,16 +71,20 @@ namespace PlantBatch.Tests
         }
 
         [Theory]
-        [InlineData(0, "/HELP")]
-        [InlineData(1, "/PLATFORM=NORMAL /PROJECT=missing.xml")]
-        public void HelpAndBadCommandLinesShowOneDialogAndExit(int exitCode, string args)
+        [InlineData(0, "/HELP", "/NOMESSAGES")]
+        [InlineData(1, "/PLATFORM=NORMAL /PROJECT=missing.xml", "/CONFIG")]
+        [InlineData(1, "/PLATFORM=NORMAL /PROJECT=missing.xml", "missing.xml")]
+        public void HelpAndBadCommandLinesShowOneDialogAndExit(int exitCode, string args, string shown)
         {
             var before = VisibleWindows();
             using var process = Start(NewFolder(), args);
             var window = WaitForNewWindow(before, process);
             Assert.NotNull(window);
-            Assert.DoesNotContain("(", window!.Value.Name);
-            Xdotool("key --window " + window.Value.Id + " Return");
+            System.Threading.Thread.Sleep(1000);
+            var texts = VisibleWindows().Except(before).Select(id => Xdotool("getwindowname " + id)).ToList();
+            Assert.Contains(texts, text => text.Contains(shown));
+            Assert.DoesNotContain(texts, text => text.Contains("(AutoCAD"));
+            Xdotool("key --window " + window!.Value.Id + " Return");
             Assert.True(process.WaitForExit(30000));
             Assert.Equal(exitCode, process.ExitCode);
         }

@@ -21,6 +21,7 @@ namespace PlantBatch.Tests
         public static string Create(string name, IDictionary<string, string[]> drawingsByDcf, string? slnkElement = null)
         {
             var dir = Path.Combine(Path.GetTempPath(), "PlantBatchTests", name + "_" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(dir);
             var xml = Path.Combine(dir, name + ".xml");
             File.WriteAllText(xml, $"<Project><ProjectName>{name}</ProjectName></Project>");
             if (slnkElement != null)

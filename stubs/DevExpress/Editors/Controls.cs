@@ -1,0 +1,81 @@
+// Stand-in for the plain DevExpress.XtraEditors controls (DevExpress WinForms): LabelControl, GroupControl,
+// PanelControl, SimpleButton and ListBoxControl, each the matching Windows Forms control.
+using System.ComponentModel;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
+
+namespace DevExpress.XtraEditors
+{
+    public class LabelControl : Label
+    {
+        public LabelControl()
+        {
+            AutoSize = true;
+            Appearance = new AppearanceObject(f => Font = f);
+        }
+
+        public AppearanceObject Appearance { get; }
+    }
+
+    /// <summary>A group box with its caption.</summary>
+    public class GroupControl : GroupBox, ISupportInitialize
+    {
+        /// <summary>When auto-sized: the caption and padding around the tallest docked child's preferred height.</summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            if (!AutoSize || Controls.Count == 0) return base.GetPreferredSize(proposedSize);
+            var content = Controls.Cast<Control>().Max(c => c.PreferredSize.Height + c.Margin.Vertical);
+            return new Size(Width, Height - DisplayRectangle.Height + content);
+        }
+
+        public void BeginInit() { }
+
+        public void EndInit() { }
+    }
+
+    public class PanelControl : Panel, ISupportInitialize
+    {
+        BorderStyles borderStyle = BorderStyles.Default;
+
+        public PanelControl()
+        {
+            base.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+        }
+
+        public new BorderStyles BorderStyle
+        {
+            get => borderStyle;
+            set
+            {
+                borderStyle = value;
+                base.BorderStyle = value switch
+                {
+                    BorderStyles.NoBorder => System.Windows.Forms.BorderStyle.None,
+                    BorderStyles.Style3D => System.Windows.Forms.BorderStyle.Fixed3D,
+                    _ => System.Windows.Forms.BorderStyle.FixedSingle
+                };
+            }
+        }
+
+        public void BeginInit() { }
+
+        public void EndInit() { }
+    }
+
+    public class SimpleButton : Button
+    {
+    }
+
+    /// <summary>A list box of items with selection, double-click and drag and drop.</summary>
+    public class ListBoxControl : ListBox, ISupportInitialize
+    {
+        public ListBoxControl()
+        {
+            IntegralHeight = false;
+        }
+
+        public void BeginInit() { }
+
+        public void EndInit() { }
+    }
+}
