@@ -14,7 +14,8 @@ namespace FenroNor.PlantToolsCommon.Cloud
         public string LastModified { get; set; } = string.Empty;
         public string VaultFolderPath { get; set; } = string.Empty;
 
-        public override string ToString() => $"{ProjectName}   ({VaultFolderPath}, {LastModified})";
+        public override string ToString() =>
+            $"{ProjectName}{(string.IsNullOrEmpty(ProjectDescription) ? string.Empty : " - " + ProjectDescription)}   ({VaultFolderPath}, {LastModified})";
     }
 
     public sealed class OpenVaultProjectDialog : Form

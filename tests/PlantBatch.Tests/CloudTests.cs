@@ -1,8 +1,8 @@
+using System.Threading;
 using System.Threading.Tasks;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTreeList;
-using DevExpress.XtraTreeList.Nodes;
 using FenroNor.PlantToolsCommon.Cloud;
 using PlantBatch.Models;
 using PlantBatch.Services;
@@ -20,13 +20,13 @@ namespace PlantBatch.Tests
         private readonly string? _oldFolder = Environment.GetEnvironmentVariable("PLANTBATCH_CLOUD_FOLDER");
         private readonly string? _oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         private readonly List<string> _dialogTexts = new();
+        private System.Windows.Forms.Timer? _answering;
         private readonly string _served;
-        private readonly string _servedVault;
 
         public CloudTests()
         {
             _served = Serve("CloudDocumentService", "ACC", "Hub", "AccProj", "PlantProj");
-            _servedVault = Serve("VaultDocumentServer", "Vault", "Srv", "Db", "Plants", "VProj");
+            Serve("VaultDocumentServer", "Vault", "Srv", "Db", "Plants", "VProj");
             File.WriteAllText(Path.Combine(_root, "Vault", "Srv", "Db", "EnforcedWorkingFolder.txt"), Path.Combine(_root, "work"));
             Environment.SetEnvironmentVariable("PLANTBATCH_CLOUD_FOLDER", _root);
             // The ACC working folder lies under the local application data, which Mono reads from here.
@@ -39,6 +39,9 @@ namespace PlantBatch.Tests
         {
             Environment.SetEnvironmentVariable("PLANTBATCH_CLOUD_FOLDER", _oldFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
+            _answering?.Dispose();
+            var configurations = BatchConfigurationStorage.LoadConfigurations();
+            if (configurations.RemoveAll(c => c.Name is "CloudProject" or "CloudDrawings") > 0) BatchConfigurationStorage.SaveConfigurations(configurations);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
@@ -65,7 +68,7 @@ namespace PlantBatch.Tests
         }
 
         /// <summary>Answers every message box that opens with OK, keeping its texts.</summary>
-        private void AnswerMessages() => Ui.WhenOpen(f => f.Text is "Information" or "Warning" or "Error", f =>
+        private void AnswerMessages() => _answering = Ui.WhenOpen(f => f.Text is "Information" or "Warning" or "Error", f =>
         {
             _dialogTexts.Add(string.Join("\n", Ui.All(f).Select(c => c.Text)));
             Ui.Press(f, "OK");
@@ -79,7 +82,7 @@ namespace PlantBatch.Tests
             Assert.Empty(errors);
             var form = new MainForm();
             form.ApplyCommandLineOptions(options);
-            if (run) form.ScheduleAutoExecute(true);
+            if (run) form.ScheduleAutoExecute(!options.Hidden && !options.NoMessages);
             form.Show();
             return form;
         }
@@ -90,6 +93,15 @@ namespace PlantBatch.Tests
             CloudCliConsole.Start(AppId, PlantBatchSettings.AutoCADVersion).Wait();
             try { return CloudCliConsole.DownloadProject(AppId, "Hub", "AccProj", "PlantProj").Result; }
             finally { CloudCliConsole.Close(AppId); }
+        }
+
+        /// <summary>Runs async work on this thread's message loop, as the program's window does.</summary>
+        private static void Pump(Func<Task> work)
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var task = work();
+            Assert.True(Ui.Pump(() => task.IsCompleted, 30000));
+            task.GetAwaiter().GetResult();
         }
 
         private static T Find<T>(Form form, string name) where T : Control => Ui.All(form).OfType<T>().First(c => c.Name == name);
@@ -109,9 +121,9 @@ namespace PlantBatch.Tests
         }
 
         [Theory]
-        [InlineData(1, "Hub", "CloudDocumentService")]
-        [InlineData(2, "Srv / Db", "VaultDocumentServer")]
-        public void J8_J9_ProjectComboOpensTheCloudProjectThroughItsDialog(int comboIndex, string shownServer, string kind)
+        [InlineData(1, "Hub")]
+        [InlineData(2, "Srv / Db")]
+        public void J8_J9_ProjectComboOpensTheCloudProjectThroughItsDialog(int comboIndex, string shownServer)
         {
             var form = new MainForm();
             form.Show();
@@ -134,8 +146,9 @@ namespace PlantBatch.Tests
             var expected = Path.Combine(comboIndex == 1 ? AccLocal : VaultLocal, "P.xml");
             Assert.True(Ui.Pump(() => combo.Properties.Items.Cast<ImageComboBoxItem>().Any(i => i.Description == expected)));
             Assert.Contains(shownServer, seen);
+            // Cloud icon 0 and Vault icon 1, also for the kind the downloaded project keeps (ProjectType Cloud 1, Vault 2).
             Assert.Equal(comboIndex - 1, combo.Properties.Items.Cast<ImageComboBoxItem>().First(i => i.Description == expected).ImageIndex);
-            Assert.Equal(kind == "CloudDocumentService" ? ProjectType.Cloud : ProjectType.Vault, ProjectUtilities.GetProjectType(expected));
+            Assert.Equal((ProjectType)comboIndex, ProjectUtilities.GetProjectType(expected));
             Assert.False(CloudCliConsole.IsReady(AppId));
         }
 
@@ -187,22 +200,26 @@ namespace PlantBatch.Tests
         }
 
         [Fact]
-        public async Task SessionSortsDrawingsAndReleasesOnlyItsOwnCheckOuts()
+        public void SessionSortsDrawingsAndReleasesOnlyItsOwnCheckOuts()
         {
             var project = DownloadAcc();
-            File.WriteAllText(Path.Combine(_served, "CheckOuts.txt"), $"Ortho/A.dwg|{Environment.UserName}\nDwg/B.dwg|someoneelse\n");
+            File.WriteAllText(Path.Combine(_served, "CheckOuts.txt"), $"Ortho/A.dwg|{Environment.UserName}\nOrtho/B.dwg|someoneelse\n");
             File.Copy(Path.Combine(_served, "Ortho", "B.dwg"), Path.Combine(_served, "Ortho", "C.dwg"));
             var dwg = new[] { "A", "B", "C", "Gone" }.Select(n => Path.Combine(AccLocal, "Ortho", n + ".dwg")).ToList();
             Directory.CreateDirectory(Path.GetDirectoryName(dwg[0])!);
             File.WriteAllText(dwg[0], "local edit");
             using var owner = new Form();
 
-            var session = await new CloudDrawingService().BeginSessionAsync(project, owner);
-            Assert.True(session!.IsReady);
-            await session.DownloadAsync(dwg);
-            var result = await session.CheckOutAsync(dwg);
-            await session.UndoCheckOutAsync(result.CheckedOutByPB);
-            await session.DisposeAsync();
+            var result = new CheckoutResult();
+            Pump(async () =>
+            {
+                var session = await new CloudDrawingService().BeginSessionAsync(project, owner);
+                Assert.True(session!.IsReady);
+                await session.DownloadAsync(dwg);
+                result = await session.CheckOutAsync(dwg);
+                await session.UndoCheckOutAsync(result.CheckedOutByPB);
+                await session.DisposeAsync();
+            });
 
             // A stays as edited (not re-downloaded) and checked out by this user; C was checked out here and undone;
             // B is held by another user and Gone is not served.

@@ -180,6 +180,7 @@ namespace PlantBatch.Tests
         private static BatchConfiguration ToolConfiguration() => new()
         {
             Name = "J4 " + Guid.NewGuid().ToString("N"),
+            RemoveBatchFile = true,
             Steps =
             {
                 new BatchStep

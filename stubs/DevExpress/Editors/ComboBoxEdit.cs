@@ -89,8 +89,11 @@ namespace DevExpress.XtraEditors
         protected override void OnEditorButtonPressed(EditorButton button)
         {
             if (PopupForm != null && PopupForm.WasClosedBy(ButtonControlOf(button))) return;
+            var wasOpen = IsPopupOpen;
             base.OnEditorButtonPressed(button);
-            if (button.Kind == ButtonPredefines.Combo) TogglePopup(ButtonControlOf(button));
+            if (button.Kind != ButtonPredefines.Combo) return;
+            if (wasOpen) ClosePopup();
+            else ShowPopup();
         }
 
         protected override void OnEditorButtonClick(EditorButton button, bool pressedByMouse)

@@ -164,7 +164,10 @@ namespace DevExpress.XtraEditors
                 x += width;
             }
             for (; index < buttonPool.Count; index++)
+            {
                 buttonPool[index].Visible = false;
+                buttonPool[index].Tag = null;
+            }
             buttonPanel.Width = x;
         }
 
