@@ -23,9 +23,8 @@ namespace PlantBatch.Tests
         public void J12_Dialog_AddsUpdatesDeletesAndReordersSteps_ReportsBadDescriptions_AndSaves()
         {
             var name = "J12 " + Guid.NewGuid().ToString("N");
-            using var dialog = new BatchConfigurationForm();
             var result = DialogResult.None;
-            using var act = Ui.WhenOpen(f => f == dialog, f =>
+            ShowAndAct(new BatchConfigurationForm(), f =>
             {
                 Edit(f, "txtBatchConfigName", name);
                 AddStep(f, "", "");                              // empty description
@@ -45,8 +44,6 @@ namespace PlantBatch.Tests
                 result = f.DialogResult;
             });
 
-            dialog.ShowDialog();
-
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal(new[] { PlantToolsResources.Msg_MissingDescription_MainInstruction, PlantToolsResources.Msg_ExistingDescription_MainInstruction, PlantToolsResources.Msg_UnsavedData_MainInstruction }, _messages);
             var saved = BatchConfigurationStorage.LoadConfigurations().Single(c => c.Name == name);
@@ -58,22 +55,23 @@ namespace PlantBatch.Tests
         {
             var existing = "J12 dup " + Guid.NewGuid().ToString("N");
             BatchConfigurationStorage.SaveConfigurations(new[] { new BatchConfiguration { Name = existing } });
-            using var dialog = new BatchConfigurationForm();
-            using var act = Ui.WhenOpen(f => f == dialog, f =>
+            var okEnabled = true;
+            var keptOpen = false;
+            ShowAndAct(new BatchConfigurationForm(), f =>
             {
                 Edit(f, "txtBatchConfigName", existing.ToUpperInvariant());
                 AddStep(f, "Step", "/bin/true");
-                Assert.False(Find(f, "btnOk").Enabled);
+                okEnabled = Find(f, "btnOk").Enabled;
                 using (Answer("Yes"))                             // save the changes?
                 using (Answer("OK", q => Texts(q).Contains(PlantToolsResources.Msg_DuplicateBatchConfigName_MainInstruction)))
                     Ui.Press(f, "Cancel");
-                Assert.True(f.Visible);
+                keptOpen = f.Visible;
                 using (Answer("No"))
                     Ui.Press(f, "Cancel");
             });
 
-            dialog.ShowDialog();
-
+            Assert.False(okEnabled);
+            Assert.True(keptOpen);
             Assert.Contains(PlantToolsResources.Msg_DuplicateBatchConfigName_MainInstruction, _messages);
             Assert.Equal(new[] { existing }, BatchConfigurationStorage.LoadConfigurations().Select(c => c.Name));
         }
@@ -106,6 +104,20 @@ namespace PlantBatch.Tests
         private static string Describe(BatchConfiguration c) =>
             string.Join(";", new object[] { c.Name, c.RemoveBatchFile, c.KillExecutableWithDelay, c.KillDelaySeconds, c.DismissVaultUndoCheckoutDialog, c.ShowDialogBeforeExecutingScript }
                 .Concat(c.Steps.SelectMany(s => new object[] { s.Description, s.Executable, s.Arguments, s.ExecuteSeparately, s.RunInHiddenMode, s.PreScript.Replace("\r", ""), s.ExecScript, s.PostScript })));
+
+        /// <summary>Shows the dialog and acts on it once open; a failing act disposes it so the test ends.</summary>
+        private static void ShowAndAct(Form dialog, Action<Form> act)
+        {
+            Exception? error = null;
+            using (dialog)
+            using (Ui.WhenOpen(f => f == dialog, f =>
+            {
+                try { act(f); }
+                catch (Exception ex) { error = ex; dialog.Dispose(); }
+            }))
+                dialog.ShowDialog();
+            if (error != null) throw new InvalidOperationException("Acting on the dialog failed.", error);
+        }
 
         /// <summary>Fills the step editors and picks "Add to Batch", answering any message with OK.</summary>
         private void AddStep(Form f, string description, string executable)

@@ -52,6 +52,24 @@ namespace PlantBatch.Tests
         }
 
         [Fact]
+        public void Execute_StepWithMissingExecutable_ShowsNotAvailableAndWritesNoBatchFile()
+        {
+            var config = Save(new BatchConfiguration { Name = "Missing " + Guid.NewGuid().ToString("N"), Steps = { new BatchStep { Executable = "/nowhere/tool.exe" } } });
+            using var form = new MainForm();
+            form.ApplyCommandLineOptions(Options("/PLATFORM=NORMAL", "/PROJECT=" + NewProject(), "/CONFIG=" + config.Name));
+            form.Show();
+            string? warning = null;
+            using var timer = Ui.WhenOpen(f => f is not MainForm, f => { warning = Texts(f); Ui.Press(f, "OK"); });
+
+            Ui.Press(form, PlantToolsResources.PB_Execute.Replace("&", ""));
+
+            Assert.True(Ui.Pump(() => warning != null, 10000));
+            Assert.Contains("tool.exe", warning);
+            Assert.Contains(PlantToolsResources.Msg_ExecutableNotAvailable_MainInstruction, warning);
+            Assert.Empty(Directory.GetFiles(Path.GetTempPath(), config.Name + " - *.bat"));
+        }
+
+        [Fact]
         public void J4_CommandLineRun_Hidden_ExecutesWithoutMessagesAndCloses()
         {
             var project = NewProject();

@@ -68,7 +68,7 @@ namespace PlantBatch.Tests
             Assert.Equal(project, new ProjectService().GetRecentProjectPaths().First());
             Assert.Equal(1, combo.Properties.Items.Cast<ImageComboBoxItem>().Single(i => i.Description == project).ImageIndex);
             var paths = All(Find<TreeList>(form, "treeProjects").Nodes).Select(Path).ToList();
-            Assert.Contains("P&ID/Dwg/P-002", paths);
+            Assert.Contains("P&ID/PID/P-002", paths);
             Assert.Contains("Iso/Fab/L-1/ISO-2", paths);
         }
 
@@ -85,7 +85,7 @@ namespace PlantBatch.Tests
             PickProject(Find<ImageComboBoxEdit>(form, "cmbProject"), first);
 
             Assert.Equal(new[] { first, second }, service.GetRecentProjectPaths());
-            Assert.Contains("P&ID/Dwg/A-1", All(Find<TreeList>(form, "treeDrawings").Nodes).Select(Path));
+            Assert.Contains("P&ID/PID/A-1", All(Find<TreeList>(form, "treeDrawings").Nodes).Select(Path));
         }
 
         [Fact]
@@ -106,11 +106,11 @@ namespace PlantBatch.Tests
             Assert.Equal(new[] { "3D", "Ortho" }, tree.Nodes.Select(n => n.GetDisplayText(0)));
 
             var view = Ui.All(tree).OfType<TreeView>().Single();
-            Shown(view.Nodes).Single(n => n.Text == "Dwg").Checked = true;
+            Shown(view.Nodes).Single(n => n.Text == "Ortho" && n.Parent != null).Checked = true;
             Assert.Equal(new[] { "O-1", "O-2" }, tree.GetAllCheckedNodes().Where(n => !n.HasChildren).Select(n => n.GetDisplayText(0)));
 
             Ui.All(tree).OfType<TextBox>().Single().Text = "O-2";
-            Assert.Equal(new[] { "Ortho", "Dwg", "O-2" }, Shown(view.Nodes).Select(n => n.Text));
+            Assert.Equal(new[] { "Ortho", "Ortho", "O-2" }, Shown(view.Nodes).Select(n => n.Text));
         }
 
         [Fact]

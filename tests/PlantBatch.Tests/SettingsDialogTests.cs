@@ -35,17 +35,23 @@ namespace PlantBatch.Tests
             var checkedPerGroup = new int[0];
             using var form = new MainForm();
             form.Show();
+            Exception? error = null;
             using var act = Ui.WhenOpen(f => f is SettingsForm, f =>
             {
-                Click(Edit(f, versionButton));
-                Click(Edit(f, scopeButton));
-                Edit(f, "_chkNoCompletionDialog").Checked = !_savedNoCompletionDialog;
-                checkedPerGroup = new[] { 1, 2 }.Select(g => Ui.All(f).OfType<CheckEdit>().Count(c => c.Properties.RadioGroupIndex == g && c.Checked)).ToArray();
-                Ui.Press(f, "OK");
+                try
+                {
+                    Click(Edit(f, versionButton));
+                    Click(Edit(f, scopeButton));
+                    Edit(f, "_chkNoCompletionDialog").Checked = !_savedNoCompletionDialog;
+                    checkedPerGroup = new[] { 1, 2 }.Select(g => Ui.All(f).OfType<CheckEdit>().Count(c => c.Properties.RadioGroupIndex == g && c.Checked)).ToArray();
+                    Ui.Press(f, "OK");
+                }
+                catch (Exception ex) { error = ex; f.Dispose(); }
             });
 
             MenuItem(form, PlantToolsResources.SettingsText).PerformClick();
 
+            Assert.Null(error);
             Assert.Equal(new[] { 1, 1 }, checkedPerGroup);
             Assert.Contains(AutoCADVersionHelper.GetAutoCADVersionDisplayName(version), form.Text);
             BatchConfigurationStorage.LoadConfigurations();

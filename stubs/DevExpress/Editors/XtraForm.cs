@@ -16,5 +16,25 @@ namespace DevExpress.XtraEditors
             _loadRaised = true;
             base.OnLoad(e);
         }
+
+        /// <summary>
+        /// Scales the form and, as Windows does, the absolute row heights and column widths of its table layouts,
+        /// which Mono leaves at their designed sizes.
+        /// </summary>
+        protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+        {
+            base.ScaleControl(factor, specified);
+            if (Type.GetType("Mono.Runtime") == null) return;
+            foreach (var table in Descendants(this).OfType<TableLayoutPanel>())
+            {
+                foreach (ColumnStyle column in table.ColumnStyles)
+                    if (column.SizeType == SizeType.Absolute) column.Width *= factor.Width;
+                foreach (RowStyle row in table.RowStyles)
+                    if (row.SizeType == SizeType.Absolute) row.Height *= factor.Height;
+            }
+        }
+
+        static IEnumerable<Control> Descendants(Control root) =>
+            root.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
     }
 }
