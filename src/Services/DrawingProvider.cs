@@ -72,7 +72,7 @@ namespace PlantBatch.Services
                             var displayName = GetDrawingDisplayName(nodeDisplay, relativePath, dwgName, title, hasNodeDisplayColumn);
                             // Prefers NodeDisplay, then the relative path, and finally the display
                             // name.
-                            var displayPath = string.IsNullOrWhiteSpace(nodeDisplay) ? relativePath ?? displayName : nodeDisplay;
+                            var displayPath = string.IsNullOrWhiteSpace(nodeDisplay) ? (string.IsNullOrEmpty(relativePath) ? displayName : relativePath) : nodeDisplay;
 
                             drawings.Add(new DrawingRecord(
                                 drawingGuid,

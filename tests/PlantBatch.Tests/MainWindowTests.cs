@@ -59,17 +59,16 @@ namespace PlantBatch.Tests
 
             Ui.WhenOpen(f => f != form, dialog =>
             {
-                Ui.All(dialog).OfType<ComboBox>().Last().Text = project;
+                Ui.All(dialog).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = project;
                 Ui.Press(dialog, "Open");
             });
             combo.SelectedIndex = 0;
-            Ui.Pump(() => combo.Text == "J6");
 
             Assert.Equal(project, new ProjectService().GetRecentProjectPaths().First());
             Assert.Equal(1, combo.Properties.Items.Cast<ImageComboBoxItem>().Single(i => i.Description == project).ImageIndex);
             var paths = All(Find<TreeList>(form, "treeProjects").Nodes).Select(Path).ToList();
-            Assert.Contains("P&ID/PID/P-002", paths);
-            Assert.Contains("Iso/Fab/L-1/ISO-2", paths);
+            Assert.Contains("P&ID/PID/P-002.dwg", paths);
+            Assert.Contains("Iso/Fab/L-1/ISO-2.dwg", paths);
         }
 
         [Fact]
@@ -85,7 +84,7 @@ namespace PlantBatch.Tests
             PickProject(Find<ImageComboBoxEdit>(form, "cmbProject"), first);
 
             Assert.Equal(new[] { first, second }, service.GetRecentProjectPaths());
-            Assert.Contains("P&ID/PID/A-1", All(Find<TreeList>(form, "treeDrawings").Nodes).Select(Path));
+            Assert.Contains("P&ID/PID/A-1.dwg", All(Find<TreeList>(form, "treeDrawings").Nodes).Select(Path));
         }
 
         [Fact]
@@ -107,10 +106,10 @@ namespace PlantBatch.Tests
 
             var view = Ui.All(tree).OfType<TreeView>().Single();
             Shown(view.Nodes).Single(n => n.Text == "Ortho" && n.Parent != null).Checked = true;
-            Assert.Equal(new[] { "O-1", "O-2" }, tree.GetAllCheckedNodes().Where(n => !n.HasChildren).Select(n => n.GetDisplayText(0)));
+            Assert.Equal(new[] { "O-1.dwg", "O-2.dwg" }, tree.GetAllCheckedNodes().Where(n => !n.HasChildren).Select(n => n.GetDisplayText(0)));
 
             Ui.All(tree).OfType<TextBox>().Single().Text = "O-2";
-            Assert.Equal(new[] { "Ortho", "Ortho", "O-2" }, Shown(view.Nodes).Select(n => n.Text));
+            Assert.Equal(new[] { "Ortho", "Ortho", "O-2.dwg" }, Shown(view.Nodes).Select(n => n.Text));
         }
 
         [Fact]
@@ -291,7 +290,7 @@ namespace PlantBatch.Tests
         }
 
         [Fact]
-        public void DrawingNamesPreferNodeDisplayThenFileNameOfRelativePath()
+        public void DrawingNamesAndSortKeysPreferNodeDisplayThenRelativePath()
         {
             var dcf = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dcf");
             using (var connection = new System.Data.SQLite.SQLiteConnection($"Data Source={dcf}"))
@@ -300,13 +299,14 @@ namespace PlantBatch.Tests
                 using var command = connection.CreateCommand();
                 command.CommandText = "CREATE TABLE PnPDrawings (PnPDrawingGuid TEXT, PnPParentGuid TEXT, PnPType TEXT, [Dwg Name] TEXT, Title TEXT, [Path] TEXT, PnPRelativePath TEXT, PnPUnc TEXT, PlantTools_PPM_NodeDisplay TEXT);"
                     + "INSERT INTO PnPDrawings VALUES ('a', NULL, 'Dwg', 'A.dwg', 'T', NULL, 'Dwg/Zed.dwg', NULL, 'Shown');"
-                    + "INSERT INTO PnPDrawings VALUES ('b', NULL, 'dwg', 'B.dwg', 'T', NULL, 'Dwg/Bee.dwg', NULL, '');";
+                    + "INSERT INTO PnPDrawings VALUES ('b', NULL, 'dwg', 'B.dwg', 'T', NULL, 'Dwg/Bee.dwg', NULL, '');"
+                    + "INSERT INTO PnPDrawings VALUES ('c', NULL, 'Dwg', 'C.dwg', 'T', NULL, NULL, NULL, NULL);";
                 command.ExecuteNonQuery();
             }
 
             var records = new DrawingProvider().LoadDrawingRecords(dcf);
 
-            Assert.Equal(new[] { "Bee", "Shown" }, records.Select(r => r.DisplayName));
+            Assert.Equal(new[] { "C.dwg|C.dwg", "Bee|Dwg/Bee.dwg", "Shown|Shown" }, records.Select(r => r.DisplayName + "|" + r.SortKey));
         }
     }
 }

@@ -29,10 +29,7 @@ namespace DevExpress.XtraBars
 
     public enum BarLinkUserDefines
     {
-        None = 0,
-        Caption = 1,
-        Width = 2,
-        PaintStyle = 4
+        None
     }
 
     public abstract class BarItem

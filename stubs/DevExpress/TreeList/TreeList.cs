@@ -107,7 +107,7 @@ namespace DevExpress.XtraTreeList
         }
 
         /// <summary>Every node of the tree, parents before their children.</summary>
-        public List<TreeListNode> GetNodeList()
+        internal List<TreeListNode> GetNodeList()
         {
             var list = new List<TreeListNode>();
             void Collect(TreeListNodes nodes)
@@ -128,12 +128,6 @@ namespace DevExpress.XtraTreeList
         {
             foreach (var node in GetNodeList()) node.SetExpandedQuietly(false);
             Quietly(View.CollapseAll);
-        }
-
-        public void ExpandAll()
-        {
-            foreach (var node in GetNodeList()) node.SetExpandedQuietly(true);
-            Quietly(View.ExpandAll);
         }
 
         /// <summary>Holds back redrawing (and the showing of hidden or shown nodes) until EndUpdate.</summary>

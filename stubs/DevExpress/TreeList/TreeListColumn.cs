@@ -20,8 +20,6 @@ namespace DevExpress.XtraTreeList.Columns
 
     public class TreeListColumnCollection : Collection<TreeListColumn>
     {
-        public TreeListColumn this[string fieldName] => this.FirstOrDefault(c => c.FieldName == fieldName);
-
         public void AddRange(TreeListColumn[] columns)
         {
             foreach (var column in columns) Add(column);

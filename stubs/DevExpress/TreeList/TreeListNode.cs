@@ -1,7 +1,6 @@
 // Stand-in for DevExpress.XtraTreeList.Nodes (DevExpress WinForms): the nodes of a TreeList.
 // Each node keeps its values and state and is shown by one Windows Forms TreeNode.
 using System.Collections;
-using DevExpress.XtraTreeList.Columns;
 
 namespace DevExpress.XtraTreeList.Nodes
 {
@@ -30,8 +29,6 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeListNodes Nodes { get; }
 
         public bool HasChildren => Nodes.Count > 0;
-
-        public int Level => ParentNode == null ? 0 : ParentNode.Level + 1;
 
         public object Tag { get; set; }
 
@@ -78,15 +75,9 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Expand() => Expanded = true;
 
-        public void Collapse() => Expanded = false;
-
-        public object GetValue(int columnIndex) => columnIndex >= 0 && columnIndex < values.Length ? values[columnIndex] : null;
-
-        public object GetValue(TreeListColumn column) => GetValue(column.AbsoluteIndex);
-
-        public string GetDisplayText(int columnIndex) => GetValue(columnIndex)?.ToString() ?? string.Empty;
-
-        public string GetDisplayText(TreeListColumn column) => GetDisplayText(column.AbsoluteIndex);
+        /// <summary>The text of the node's value for the column at columnIndex.</summary>
+        public string GetDisplayText(int columnIndex) =>
+            columnIndex >= 0 && columnIndex < values.Length ? values[columnIndex]?.ToString() ?? string.Empty : string.Empty;
 
         internal void SetExpandedQuietly(bool value) => expanded = value;
     }
@@ -102,15 +93,9 @@ namespace DevExpress.XtraTreeList.Nodes
             ParentNode = parentNode;
         }
 
-        public TreeListNode ParentNode { get; }
+        internal TreeListNode ParentNode { get; }
 
         public int Count => nodes.Count;
-
-        public TreeListNode this[int index] => nodes[index];
-
-        public TreeListNode FirstNode => nodes.FirstOrDefault();
-
-        public TreeListNode LastNode => nodes.LastOrDefault();
 
         public void Clear()
         {
