@@ -6,6 +6,8 @@ cd "$(dirname "$0")/.."
 dotnet build tests/PlantBatch.Tests/PlantBatch.Tests.csproj -nologo -v q
 # The batch watchdog's fixed folder C:\PT-Batch, as Mono maps it in the tests' working folder.
 mkdir -p "tests/PlantBatch.Tests/bin/Debug/C:/PT-Batch"
+# Mono's file dialog starts in the desktop folder and complains when there is none.
+mkdir -p "$HOME/Desktop"
 export PATH="$PWD/stubs/Windows:$PATH" MONO_IOMAP=all
 packages=$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")
 export TMP="${TMPDIR:-/tmp}"

@@ -1,15 +1,39 @@
+using System.Reflection;
+using Xunit.Sdk;
+
+[assembly: PlantBatch.Tests.CloseWindowsAfterTest]
+
 namespace PlantBatch.Tests
 {
+    /// <summary>
+    /// After every test, stops its pending answers and closes the windows it left open, so that no
+    /// test acts on another's windows.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class | AttributeTargets.Method)]
+    public sealed class CloseWindowsAfterTestAttribute : BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest)
+        {
+            foreach (var timer in Ui.Pending) timer.Stop();
+            Ui.Pending.Clear();
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+            Application.DoEvents();
+        }
+    }
+
     /// <summary>
     /// Answers windows as a user would: waits, inside whatever message loop is running, for an open
     /// form that matches, then acts on it.
     /// </summary>
     internal static class Ui
     {
+        internal static readonly List<Timer> Pending = new();
+
         /// <summary>Acts once on the first visible open form that matches; call before the code that opens it.</summary>
         public static Timer WhenOpen(Func<Form, bool> match, Action<Form> act)
         {
             var timer = new Timer { Interval = 100 };
+            Pending.Add(timer);
             timer.Tick += (_, _) =>
             {
                 var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));

@@ -11,27 +11,22 @@ namespace DevExpress.XtraEditors
 {
     public class ListBoxDrawItemEventArgs : EventArgs
     {
-        public ListBoxDrawItemEventArgs(GraphicsCache cache, AppearanceObject appearance, Rectangle bounds, object item, int index, DrawItemState state)
+        public ListBoxDrawItemEventArgs(GraphicsCache cache, AppearanceObject appearance, Rectangle bounds, object item, DrawItemState state)
         {
             Cache = cache;
             Appearance = appearance;
             Bounds = bounds;
             Item = item;
-            Index = index;
             State = state;
         }
 
         public GraphicsCache Cache { get; }
-
-        public Graphics Graphics => Cache.Graphics;
 
         public AppearanceObject Appearance { get; }
 
         public Rectangle Bounds { get; }
 
         public object Item { get; }
-
-        public int Index { get; }
 
         public DrawItemState State { get; }
 
@@ -46,7 +41,6 @@ namespace DevExpress.XtraEditors
     {
         public event CancelEventHandler? QueryPopUp;
         public event EventHandler? Popup;
-        public event EventHandler? CloseUp;
 
         protected PopupBaseEdit(RepositoryItemPopupBase properties) : base(properties) { }
 
@@ -74,8 +68,6 @@ namespace DevExpress.XtraEditors
             if (!IsPopupOpen) return;
             PopupForm!.Hide();
         }
-
-        internal void OnPopupClosed() => CloseUp?.Invoke(this, EventArgs.Empty);
 
         protected abstract PopupBaseForm CreatePopupForm();
 
@@ -173,8 +165,6 @@ namespace DevExpress.XtraEditors
             set => EditValue = value >= 0 && value < Properties.Items.Count ? GetItemValue(Properties.Items[value]) : null;
         }
 
-        public object? SelectedItem => selectedIndex >= 0 ? Properties.Items[selectedIndex] : null;
-
         /// <summary>The value an item stands for.</summary>
         protected virtual object? GetItemValue(object item) => item;
 
@@ -216,6 +206,10 @@ namespace DevExpress.XtraEditors
         void OnItemsChanged()
         {
             selectedIndex = FindIndex(editValue);
+            settingText = true;
+            try { Text = GetDisplayText(editValue); }
+            finally { settingText = false; }
+            OnDisplayedValueChanged();
             if (IsPopupOpen) ((PopupListBoxForm)PopupForm!).FillList();
         }
 
@@ -275,12 +269,12 @@ namespace DevExpress.XtraEditors
 
         protected override void OnDisplayedValueChanged()
         {
-            var image = ImageOf(SelectedIndexOf(EditValue));
+            var image = ImageOf(ItemOf(EditValue));
             pictureBox.Image = image;
             pictureBox.Visible = image != null;
         }
 
-        object? SelectedIndexOf(object? value) => Properties.Items.FirstOrDefault(i => i is ImageComboBoxItem item && Equals(item.Value, value));
+        object? ItemOf(object? value) => Properties.Items.FirstOrDefault(i => i is ImageComboBoxItem item && Equals(item.Value, value));
 
         internal override Image? ImageOf(object? item)
         {
@@ -354,7 +348,6 @@ namespace DevExpress.XtraEditors.Popup
             base.OnVisibleChanged(e);
             if (Visible) return;
             Application.RemoveMessageFilter(this);
-            OwnerEdit.OnPopupClosed();
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
@@ -488,7 +481,7 @@ namespace DevExpress.XtraEditors.Popup
                 ForeColor = selected ? SystemColors.HighlightText : SystemColors.WindowText
             };
             using var cache = new GraphicsCache(e.Graphics);
-            OwnerEdit.DrawListItem(new ListBoxDrawItemEventArgs(cache, appearance, e.Bounds, Items[e.Index], e.Index, e.State));
+            OwnerEdit.DrawListItem(new ListBoxDrawItemEventArgs(cache, appearance, e.Bounds, Items[e.Index], e.State));
         }
     }
 }

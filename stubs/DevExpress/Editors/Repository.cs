@@ -30,8 +30,6 @@ namespace DevExpress.XtraEditors.Repository
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public void Set(string name, object value) => values[name] = value;
-
-        public object? Get(string name) => values.TryGetValue(name, out var value) ? value : null;
     }
 
     public class RepositoryItemTextEdit : RepositoryItem

@@ -150,7 +150,6 @@ namespace DevExpress.XtraEditors
             var index = 0;
             foreach (var editorButton in Properties.Buttons)
             {
-                if (!editorButton.Visible) continue;
                 if (index == buttonPool.Count) buttonPool.Add(CreateButton());
                 var button = buttonPool[index++];
                 button.Tag = editorButton;

@@ -7,8 +7,6 @@ namespace DevExpress.Utils
     public class AppearanceOptions
     {
         public bool UseFont { get; set; }
-        public bool UseForeColor { get; set; }
-        public bool UseBackColor { get; set; }
     }
 
     /// <summary>Font and colours of a control part; a font set here is applied to the owning control.</summary>

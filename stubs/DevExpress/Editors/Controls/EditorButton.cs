@@ -55,7 +55,6 @@ namespace DevExpress.XtraEditors.Controls
     {
         internal event EventHandler? Changed;
         bool enabled = true;
-        bool visible = true;
         string? toolTip;
 
         public EditorButton() : this(ButtonPredefines.Ellipsis) { }
@@ -80,12 +79,6 @@ namespace DevExpress.XtraEditors.Controls
         {
             get => enabled;
             set { enabled = value; OnChanged(); }
-        }
-
-        public bool Visible
-        {
-            get => visible;
-            set { visible = value; OnChanged(); }
         }
 
         /// <summary>The button that Enter presses.</summary>
