@@ -35,30 +35,16 @@ namespace PlantBatch.Tests
         [Fact]
         public void J16_HelpMenuF1AndHelpButtonOpenTheHelpSource()
         {
-            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "PlantBatchTests", "help_" + Guid.NewGuid().ToString("N"))).FullName;
-            var opened = Path.Combine(folder, "opened.txt");
-            File.WriteAllText(Path.Combine(folder, "xdg-open"), $"#!/bin/sh\necho \"$1\" >> '{opened}'\n");
-            Process.Start("chmod", $"+x \"{Path.Combine(folder, "xdg-open")}\"")!.WaitForExit();
-            var path = Environment.GetEnvironmentVariable("PATH");
-            Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
-            try
-            {
-                using var form = new MainForm();
-                form.Show();
+            using var form = new MainForm();
+            form.Show();
 
-                MenuItem(form, PlantToolsResources.HelpText).PerformClick();
-                var f1 = Message.Create(form.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)Keys.F1, IntPtr.Zero);
-                form.PreProcessMessage(ref f1);
-                Ui.Press(form, "?");
+            MenuItem(form, PlantToolsResources.HelpText).PerformClick();
+            var f1 = Message.Create(form.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)Keys.F1, IntPtr.Zero);
+            form.PreProcessMessage(ref f1);
+            Ui.Press(form, "?");
 
-                Assert.True(Ui.Pump(() => File.Exists(opened) && File.ReadAllLines(opened).Length == 3));
-                var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PlantToolsResources.ID_MENU_PlantBatchExe_HelpSource);
-                Assert.All(File.ReadAllLines(opened), line => Assert.Equal(source, line));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PATH", path);
-            }
+            var source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PlantToolsResources.ID_MENU_PlantBatchExe_HelpSource);
+            Assert.True(Ui.Pump(() => Application.OpenForms.Cast<Form>().Count(f => f.Visible && f.Text == source) == 3));
         }
 
         [Fact]

@@ -59,6 +59,7 @@ namespace DevExpress.XtraEditors
                 var old = box;
                 box = IsRadio ? new RadioButton { AutoCheck = false } : new CheckBox { AutoCheck = false };
                 box.Dock = DockStyle.Fill;
+                box.UseMnemonic = false;
                 box.TabStop = TabStop;
                 if (old != null) box.Font = old.Font;
                 box.Click += (_, _) => Checked = IsRadio || !Checked;

@@ -48,12 +48,12 @@ namespace FenroNor.PlantToolResources.Resources
         public static string Drawings => "Drawings";
         public static string PlantProjectSetup_Text => "Plant Project Setup";
         public static string AutoCADVersion => "AutoCAD version";
-        public static string V2022 => "AutoCAD 2022";
-        public static string V2023 => "AutoCAD 2023";
-        public static string V2024 => "AutoCAD 2024";
-        public static string V2025 => "AutoCAD 2025";
-        public static string V2026 => "AutoCAD 2026";
-        public static string V2027 => "AutoCAD 2027";
+        public static string V2022 => "2022";
+        public static string V2023 => "2023";
+        public static string V2024 => "2024";
+        public static string V2025 => "2025";
+        public static string V2026 => "2026";
+        public static string V2027 => "2027";
 
         // ---- Drawing categories (their names, without '&' and upper-cased, are PID, 3D, ORTHO, ISO)
 

@@ -1,7 +1,6 @@
 // Stand-in for the maker's shared help viewer (FenroNor.PlantToolsCommon.HelpViewer): opens a help source
-// (a web page, or a help file, a relative name being beside the program) with the system's opener.
-using System.Diagnostics;
-
+// (a help file, a relative name being beside the program, or a web page) in a plain viewer window that
+// shows the file's text, or the source itself when it is no file here.
 namespace FenroNor.PlantToolsCommon.HelpViewer
 {
     public static class HelpViewer
@@ -13,10 +12,13 @@ namespace FenroNor.PlantToolsCommon.HelpViewer
             if (!source.Contains("://") && !Path.IsPathRooted(source))
                 source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, source);
 
-            var startInfo = Environment.OSVersion.Platform == PlatformID.Unix
-                ? new ProcessStartInfo("xdg-open", "\"" + source + "\"") { UseShellExecute = false }
-                : new ProcessStartInfo(source) { UseShellExecute = true };
-            Process.Start(startInfo)?.Dispose();
+            var viewer = new Form { Text = source, Size = new Size(640, 480), StartPosition = FormStartPosition.CenterScreen };
+            viewer.Controls.Add(new TextBox
+            {
+                Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill,
+                Text = File.Exists(source) ? File.ReadAllText(source) : source
+            });
+            viewer.Show();
         }
     }
 }
