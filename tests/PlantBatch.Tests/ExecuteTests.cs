@@ -224,7 +224,13 @@ namespace PlantBatch.Tests
             form.ApplyCommandLineOptions(options);
             form.ScheduleAutoExecute(!options.Hidden && !options.NoMessages);
             if (options.Hidden)
+            {
+                // Under Mono, turning ShowInTaskbar off in Load recreates the window's handle and leaves a stale
+                // window that later gets mouse messages; the exception that raises makes Mono close every form and
+                // quit the next modal loop, breaking later tests. Turned off first, the Load below changes nothing.
+                form.ShowInTaskbar = false;
                 form.Load += (_, _) => { form.Visible = false; form.ShowInTaskbar = false; form.WindowState = FormWindowState.Minimized; };
+            }
             form.Show();
             return form;
         }

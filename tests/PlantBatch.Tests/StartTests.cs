@@ -21,7 +21,7 @@ namespace PlantBatch.Tests
             return Process.Start(info)!;
         }
 
-        private static string[] VisibleWindows(string name = ".") => Xdotool($"search --onlyvisible --name \"{name}\"")
+        private static string[] VisibleWindows(string name = ".", bool topLevel = false) => Xdotool($"search --onlyvisible{(topLevel ? " --maxdepth 1" : "")} --name \"{name}\"")
             .Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
         private static string Xdotool(string args)
@@ -32,12 +32,12 @@ namespace PlantBatch.Tests
             return output;
         }
 
-        /// <summary>Waits for a window that was not there before; returns its id and name, or null.</summary>
+        /// <summary>Waits for a top-level window (not one of its controls' windows) that was not there before; returns its id and name, or null.</summary>
         private static (string Id, string Name)? WaitForNewWindow(string[] before, Process process)
         {
             for (var i = 0; i < 300 && !process.HasExited; i++)
             {
-                var id = VisibleWindows().Except(before).FirstOrDefault();
+                var id = VisibleWindows(topLevel: true).Except(before).FirstOrDefault();
                 if (id != null) return (id, Xdotool("getwindowname " + id).Trim());
                 System.Threading.Thread.Sleep(100);
             }
