@@ -11,5 +11,5 @@ mkdir -p "$HOME/Desktop"
 export PATH="$PWD/stubs/Windows:$PATH" MONO_IOMAP=all
 packages=$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")
 export TMP="${TMPDIR:-/tmp}"
-exec xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+exec xvfb-run -a -s "-screen 0 1920x1200x24" mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
   tests/PlantBatch.Tests/bin/Debug/PlantBatch.Tests.dll -parallel none -noshadow "$@"

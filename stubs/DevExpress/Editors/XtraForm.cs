@@ -17,6 +17,14 @@ namespace DevExpress.XtraEditors
             base.OnLoad(e);
         }
 
+        /// <summary>Keeps the form on its screen, as Windows does when it centres a form on a smaller owner.</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            var area = Screen.FromControl(this).WorkingArea;
+            Location = new Point(Math.Max(area.X, Math.Min(Left, area.Right - Width)), Math.Max(area.Y, Math.Min(Top, area.Bottom - Height)));
+            base.OnShown(e);
+        }
+
         /// <summary>
         /// Scales the form and, as Windows does, the absolute row heights and column widths of its table layouts,
         /// which Mono leaves at their designed sizes.
