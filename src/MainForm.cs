@@ -2006,7 +2006,8 @@ namespace PlantBatch
 
             BuildDrawingTrees();
 
-            if (options.Dwgs.Any())
+            // ACC and Vault drawings are ticked once the project is downloaded.
+            if (options.Dwgs.Any() && options.Platform == PlatformType.Normal)
             {
                 var projectDirectory = _currentProject?.Path is { } projFile && File.Exists(projFile) ? Path.GetDirectoryName(projFile) : null;
                 ApplyDrawingSelections(options.Dwgs, projectDirectory, !_suppressMessages);
@@ -2170,6 +2171,11 @@ namespace PlantBatch
             _recentProjects.Insert(0, selectedItem);
             PopulateProjectComboItems(selectedItem);
             BuildDrawingTrees();
+            if (options.Dwgs.Any())
+            {
+                ApplyDrawingSelections(options.Dwgs, Path.GetDirectoryName(projectFilePath), !_suppressMessages);
+                if (!options.Hidden) tabMain.SelectedTabPage = tabDrawings;
+            }
             UpdateExecuteButtonState();
             return true;
         }

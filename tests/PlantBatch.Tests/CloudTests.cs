@@ -22,6 +22,7 @@ namespace PlantBatch.Tests
         private readonly List<string> _dialogTexts = new();
         private System.Windows.Forms.Timer? _answering;
         private readonly string _served;
+        private readonly ConfigurationsFileKept _kept = new();
 
         public CloudTests()
         {
@@ -40,8 +41,7 @@ namespace PlantBatch.Tests
             Environment.SetEnvironmentVariable("PLANTBATCH_CLOUD_FOLDER", _oldFolder);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
             _answering?.Dispose();
-            var configurations = BatchConfigurationStorage.LoadConfigurations();
-            if (configurations.RemoveAll(c => c.Name is "CloudProject" or "CloudDrawings") > 0) BatchConfigurationStorage.SaveConfigurations(configurations);
+            _kept.Dispose();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
             try { Directory.Delete(_root, true); } catch (IOException) { }
         }
@@ -109,14 +109,16 @@ namespace PlantBatch.Tests
         [Theory]
         [InlineData("/PLATFORM=ACC /ACCHUB=Hub /ACCPROJECT=AccProj /PROJECT=PlantProj", false)]
         [InlineData("/PLATFORM=VAULT /VAULT=Srv /PROJECT=VProj", true)]
-        public void J5_CommandLineDownloadsTheCloudProjectAndRunsTheConfiguration(string args, bool vault)
+        public void J5_CommandLineDownloadsTheCloudProjectAndRunsTheConfigurationOnTheNamedDrawing(string args, bool vault)
         {
-            var form = RunCommandLine(args + " /CONFIG=CloudProject /NOMESSAGES /CLOSE");
+            // /DWGS names the drawing by its path in the local download folder.
+            var local = vault ? VaultLocal : AccLocal;
+            var form = RunCommandLine(args + $" /CONFIG=CloudDrawings /CATEGORIES=ORTHO /DWGS={Path.Combine(local, "Ortho", "B.dwg")} /NOMESSAGES /CLOSE");
 
             Assert.True(Ui.Pump(() => form.IsDisposed, 30000));
-            var local = vault ? VaultLocal : AccLocal;
             Assert.True(File.Exists(Path.Combine(local, "P.xml")));
-            Assert.True(File.Exists(Path.Combine(local, "ran.txt")));
+            Assert.True(File.Exists(Path.Combine(local, "Ortho", "B.dwg.done")));
+            Assert.False(File.Exists(Path.Combine(local, "Ortho", "A.dwg.done")));
             Assert.False(CloudCliConsole.IsReady(AppId));
         }
 
