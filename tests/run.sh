@@ -6,10 +6,13 @@ cd "$(dirname "$0")/.."
 dotnet build tests/PlantBatch.Tests/PlantBatch.Tests.csproj -nologo -v q
 # The batch watchdog's fixed folder C:\PT-Batch, as Mono maps it in the tests' working folder.
 mkdir -p "tests/PlantBatch.Tests/bin/Debug/C:/PT-Batch"
-# Mono's file dialog starts in the desktop folder and complains when there is none.
-mkdir -p "$HOME/Desktop"
 export PATH="$PWD/stubs/Windows:$PATH" MONO_IOMAP=all
 packages=$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")
 export TMP="${TMPDIR:-/tmp}"
-exec xvfb-run -a -s "-screen 0 1920x1200x24" mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
+# The runner gets a home of its own, so the user's settings, workspace and recent projects stay as they are.
+home=$(mktemp -d)
+trap 'rm -rf "$home"' EXIT
+# Mono's file dialog starts in the desktop folder and complains when there is none.
+mkdir -p "$home/Desktop"
+HOME="$home" xvfb-run -a -s "-screen 0 1920x1200x24" mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
   tests/PlantBatch.Tests/bin/Debug/PlantBatch.Tests.dll -parallel none -noshadow "$@"

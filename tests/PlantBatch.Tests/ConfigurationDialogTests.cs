@@ -9,14 +9,14 @@ namespace PlantBatch.Tests
     /// <summary>J12 (batch configuration dialog) and the storage and validation rules it rests on.</summary>
     public class ConfigurationDialogTests : IDisposable
     {
-        private readonly List<BatchConfiguration> _savedConfigurations = BatchConfigurationStorage.LoadConfigurations();
+        private readonly ConfigurationsFileKept _kept = new();
         private readonly bool _savedNoCompletionDialog = BatchConfigurationStorage.NoCompletionDialog;
         private readonly List<string> _messages = new();
 
         public void Dispose()
         {
             BatchConfigurationStorage.NoCompletionDialog = _savedNoCompletionDialog;
-            BatchConfigurationStorage.SaveConfigurations(_savedConfigurations);
+            _kept.Dispose();
         }
 
         [Fact]

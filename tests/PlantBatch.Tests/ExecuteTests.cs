@@ -13,7 +13,9 @@ namespace PlantBatch.Tests
         private static readonly string Acad = Path.Combine(Repo, "stubs", "AutoCAD", "acad.exe");
         private readonly List<BatchConfiguration> _savedConfigurations = BatchConfigurationStorage.LoadConfigurations();
 
-        public void Dispose() => BatchConfigurationStorage.SaveConfigurations(_savedConfigurations);
+        private readonly ConfigurationsFileKept _kept = new();
+
+        public void Dispose() => _kept.Dispose();
 
         [Fact]
         public void J13_Execute_RunsHiddenAutoCADStepAsksShowsProgressAndRemovesBatchFile()

@@ -14,12 +14,14 @@ namespace PlantBatch.Tests
     {
         private const string MruKey = @"Software\FenroNor\PlantTools\PlantBatch\MRUProjects";
         private readonly List<Form> _forms = new();
+        private readonly ConfigurationsFileKept _kept = new();
 
         public MainWindowTests() => Registry.CurrentUser.DeleteSubKeyTree(MruKey, false);
 
         public void Dispose()
         {
             foreach (var form in _forms.Where(f => !f.IsDisposed)) form.Dispose();
+            _kept.Dispose();
         }
 
         private MainForm Open()

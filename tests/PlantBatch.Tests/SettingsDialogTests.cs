@@ -13,7 +13,7 @@ namespace PlantBatch.Tests
     {
         private readonly AutoCADVersion _savedVersion = PlantBatchSettings.AutoCADVersion;
         private readonly PtDownloadScope _savedScope = PlantBatchSettings.DownloadScope;
-        private readonly List<BatchConfiguration> _savedConfigurations = BatchConfigurationStorage.LoadConfigurations();
+        private readonly ConfigurationsFileKept _kept = new();
         private readonly bool _savedNoCompletionDialog = BatchConfigurationStorage.NoCompletionDialog;
 
         public void Dispose()
@@ -22,7 +22,7 @@ namespace PlantBatch.Tests
             PlantBatchSettings.DownloadScope = _savedScope;
             PlantBatchSettings.Save();
             BatchConfigurationStorage.NoCompletionDialog = _savedNoCompletionDialog;
-            BatchConfigurationStorage.SaveConfigurations(_savedConfigurations);
+            _kept.Dispose();
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Data.SQLite;
+using PlantBatch.Services;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -68,6 +69,20 @@ namespace PlantBatch.Tests
             for (var i = 0; i < values.Length; i++)
                 command.Parameters.AddWithValue("@p" + i, values[i]);
             command.ExecuteNonQuery();
+        }
+    }
+
+    /// <summary>Puts the shared configurations file (and its .bak) back as a test found it.</summary>
+    internal sealed class ConfigurationsFileKept : IDisposable
+    {
+        private readonly Dictionary<string, byte[]?> _files = new[] { BatchConfigurationStorage.ConfigurationPath, BatchConfigurationStorage.ConfigurationPath + ".bak" }
+            .ToDictionary(f => f, f => File.Exists(f) ? File.ReadAllBytes(f) : null);
+
+        public void Dispose()
+        {
+            foreach (var file in _files)
+                if (file.Value != null) File.WriteAllBytes(file.Key, file.Value);
+                else if (File.Exists(file.Key)) File.Delete(file.Key);
         }
     }
 }
