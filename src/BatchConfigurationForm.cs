@@ -193,8 +193,9 @@ namespace PlantBatch
             chkRunInHiddenMode.CheckedChanged += (_, _) => MarkEditorsDirty();
             chkRemoveBatchFile.CheckedChanged += (_, _) => MarkDirty();
             // The delay value only applies when kill-with-delay is checked, so its editor follows
-            // the checkbox.
+            // the checkbox from the start.
             chkKillWithDelay.CheckedChanged += (_, _) => { spnKillDelay.Enabled = chkKillWithDelay.Checked; MarkDirty(); };
+            spnKillDelay.Enabled = chkKillWithDelay.Checked;
             spnKillDelay.EditValueChanged += (_, _) => MarkDirty();
             chkDismissVaultUndoCheckoutDialog.CheckedChanged += (_, _) => MarkDirty();
             chkShowDialogBeforeExecutingScript.CheckedChanged += (_, _) => MarkDirty();
@@ -299,6 +300,9 @@ namespace PlantBatch
 
             if (_batchSteps.Remove(selected))
             {
+                // Pending edits of the deleted step go with it, so OK does not add it back.
+                if (string.Equals(selected, _currentLoadedDescription, StringComparison.OrdinalIgnoreCase))
+                    _hasPendingEditorChanges = false;
                 listBatch.Items.Remove(selected);
                 Log.Info($"Removed batch step '{selected}'.");
                 MarkDirty();
@@ -451,6 +455,11 @@ namespace PlantBatch
                 finally { _isChangingSelection = false; }
                 return;
             }
+
+            // Saving may have added the edited step and selected it; the clicked step stays selected.
+            _isChangingSelection = true;
+            try { listBatch.SelectedItem = selected; }
+            finally { _isChangingSelection = false; }
 
             if (_batchSteps.TryGetValue(selected, out var step))
                 LoadStepIntoEditors(step);

@@ -619,7 +619,7 @@ namespace PlantBatch
                 var acadVersion = PlantBatchSettings.AutoCADVersion;
                 CloudCliConsole.CLIFileWatcherIcon = Icon;
                 CloudCliConsole.CLIFileWatcherSkin = LookAndFeel.SkinName;
-                var dialog = OpenCollaborationProjectDialog.Create(app.Id, acadVersion);
+                using var dialog = OpenCollaborationProjectDialog.Create(app.Id, acadVersion);
                 dialog.OperationStarted += (_, operation) => { WaitFormHelper.ShowWaitForm(dialog, operation); };
                 dialog.OperationCompleted += (_, operation) => { WaitFormHelper.CloseWaitForm(); };
                 var dialogResult = dialog.ShowDialog(this);
@@ -641,6 +641,7 @@ namespace PlantBatch
             catch (Exception ex)
             {
                 Log.Error(ex.Message, ex);
+                WaitFormHelper.CloseWaitForm();
                 AppDialogs.ShowError(ex);
             }
             finally
@@ -2456,7 +2457,7 @@ namespace PlantBatch
 
         private void OnSettingsMenuItem_Click(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         { 
-            new SettingsForm().ShowDialog();
+            using (var settingsForm = new SettingsForm()) settingsForm.ShowDialog();
             SetDialogTitle();
         }
 
@@ -2484,6 +2485,8 @@ namespace PlantBatch
 
         private void OnMainForm_HelpButtonClicked(object sender, CancelEventArgs e)
         {
+            // Help is shown here, so the form does not go on into context-help mode.
+            e.Cancel = true;
             ShowHelp();
         }
 

@@ -88,6 +88,8 @@ namespace PlantBatch
                     }
 
                     try { Log.Error("[Base Initialize] - PlantBatch ... error", ex); } catch { }
+                    // A caller of a command-line run must see the failure.
+                    Environment.ExitCode = 1;
                 }
             }
 
@@ -169,13 +171,14 @@ namespace PlantBatch
 
                 if (cmdLineOptions.Hidden)
                 {
-                    // Hiding is deferred to the Load event because Application.Run makes the form
-                    // visible. Setting Visible earlier would be overridden.
-                    mainForm.Load += (_, _) =>
+                    // Hiding is deferred to the Shown event because Application.Run finishes showing
+                    // the form after Load. Visible goes last, since turning ShowInTaskbar off rebuilds
+                    // the window, which can show it again.
+                    mainForm.Shown += (_, _) =>
                     {
-                        mainForm.Visible = false;
                         mainForm.ShowInTaskbar = false;
                         mainForm.WindowState = System.Windows.Forms.FormWindowState.Minimized;
+                        mainForm.Visible = false;
                     };
                 }
 

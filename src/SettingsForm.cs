@@ -149,6 +149,8 @@ public partial class SettingsForm : XtraFormWithHelpButton
 
 	private void OnSettingsForm_HelpButtonClicked(object? sender, CancelEventArgs e)
 	{
+		// Help is shown here, so the form does not go on into context-help mode.
+		e.Cancel = true;
 		ShowHelp();
 	}
 
@@ -167,7 +169,7 @@ public partial class SettingsForm : XtraFormWithHelpButton
 		{
 			try
 			{
-				System.Diagnostics.Process.Start(helpPath);
+				System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(helpPath) { UseShellExecute = true });
 			}
 			catch (Exception)
 			{

@@ -52,12 +52,13 @@ public class BatchExecutionService
         var statusFilePath = ResolveStatusFilePath(projectPath);
         var batchLines = new List<string>();
         scriptFilePath = null;
+        var stepNumber = 0;
 
         foreach (var step in configuration.Steps)
         {
             // Lines are appended in step order, so the batch file runs the steps one after
             // another.
-            batchLines.AddRange(BuildBatchLines(step, projectPath, selectedDrawingPaths, launcherHelper, statusFilePath, ref scriptFilePath));
+            batchLines.AddRange(BuildBatchLines(step, ++stepNumber, projectPath, selectedDrawingPaths, launcherHelper, statusFilePath, ref scriptFilePath));
             Log.Info($"Added batch step '{step.Description}' to bat file.");
         }
 
@@ -164,6 +165,7 @@ public class BatchExecutionService
 
     private IEnumerable<string> BuildBatchLines(
         BatchStep step,
+        int stepNumber,
         string projectPath,
         List<string> selectedDrawingPaths,
         IAutoCADLauncher launcherHelper,
@@ -173,9 +175,10 @@ public class BatchExecutionService
         var isAutoCADCommand = launcherHelper.IsAutoCADExecutable(step.Executable);
 
         // Exec-scripted AutoCAD steps only need the called .scr when [ScriptFile] is referenced.
+        // Each such step gets a script of its own; the first keeps PlantBatch.scr.
         var scriptFilePath = isAutoCADCommand
             && _variableResolver.StepUsesVariable(step, "[ScriptFile]")
-            ? CreateScript(step, projectPath, selectedDrawingPaths, statusFilePath)
+            ? CreateScript(step, firstScriptFilePath == null ? "PlantBatch.scr" : $"PlantBatch{stepNumber}.scr", projectPath, selectedDrawingPaths, statusFilePath)
             : null;
 
         // Keeps the first non-empty script path; later steps do not replace it.
@@ -201,7 +204,7 @@ public class BatchExecutionService
         return lines;
     }
 
-    private string CreateScript(BatchStep step, string projectPath, List<string> selectedDrawingPaths, string statusFilePath)
+    private string CreateScript(BatchStep step, string scriptFileName, string projectPath, List<string> selectedDrawingPaths, string statusFilePath)
     {
         // The script is written next to the project file, so a missing project path or folder
         // throws here.
@@ -216,7 +219,7 @@ public class BatchExecutionService
             throw new InvalidOperationException(PB_ErrorProjectFolderUnavailableForScript);
         }
 
-        var scriptFilePath = Path.Combine(directoryName, "PlantBatch.scr");
+        var scriptFilePath = Path.Combine(directoryName, scriptFileName);
         var lines = BuildAutoCadScriptLines(step, scriptFilePath, projectPath, selectedDrawingPaths, statusFilePath).ToList();
 
         File.WriteAllLines(scriptFilePath, lines);

@@ -52,9 +52,11 @@ namespace PlantBatch.Services
             }
             catch (Exception ex)
             {
-                // Any failure in start, login or load returns null. A console started above is not
-                // stopped here.
+                // Any failure in start, login or load returns null. A console started above is
+                // closed again, since no session is left to close it.
                 Log.Error("Failed to start / load cloud console.", ex);
+                if (startedConsole)
+                    CloudCliConsole.Close(appId);
                 return null;
             }
 

@@ -273,10 +273,12 @@ public sealed class VaultDialogDismisser : IDisposable
 
     private static bool TryClickNamedButton(AutomationElement dialog, string[] buttonNames, string dialogTitle)
     {
-        // Buttons are searched among all descendants of the dialog by name prefix.
+        // Buttons are searched among all descendants of the dialog by name prefix; other
+        // elements, such as a label starting with "No", are passed over.
         foreach (var name in buttonNames)
         {
-            var match = FindDescendantByNamePrefix(dialog, name);
+            var match = dialog.FindAll(TreeScope.Descendants, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button))
+                .Cast<AutomationElement>().FirstOrDefault(b => SafeName(b).StartsWith(name, StringComparison.OrdinalIgnoreCase));
             if (match is not null && TryInvokeOrSelect(match, name, dialogTitle))
             {
                 return true;

@@ -101,7 +101,7 @@ namespace PlantBatch.Services
                         new XAttribute("version", "1.0"),
                         new XAttribute("application", "MainForm"),
                         _workspaceProperties
-                            .Where(property => property.Key is LocationPropertyName or SizePropertyName or SurfaceMaterialPropertyName)
+                            .Where(property => new[] { LocationPropertyName, SizePropertyName, SurfaceMaterialPropertyName }.Contains(property.Key, StringComparer.OrdinalIgnoreCase))
                             .Select(property => new XElement("property",
                                 new XAttribute("name", property.Key),
                                 property.Value))));

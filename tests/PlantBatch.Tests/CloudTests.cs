@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraTreeList;
+using FenroNor.PlantToolResources.Resources;
 using FenroNor.PlantToolsCommon.Cloud;
 using PlantBatch.Models;
 using PlantBatch.Services;
@@ -131,17 +132,7 @@ namespace PlantBatch.Tests
             form.Show();
             var combo = Find<ImageComboBoxEdit>(form, "cmbProject");
             string? seen = null;
-            Ui.WhenOpen(f => f is OpenCollaborationProjectDialog or OpenVaultProjectDialog, dialog =>
-            {
-                // Picks the first entry of each list once it is filled, as a user would.
-                foreach (var list in Ui.All(dialog).OfType<ListControl>())
-                {
-                    Assert.True(Ui.Pump(() => list is ComboBox c ? c.Items.Count > 0 : ((ListBox)list).Items.Count > 0));
-                    list.SelectedIndex = 0;
-                }
-                seen = string.Join("|", Ui.All(dialog).Select(c => c.Text));
-                Ui.Press(dialog, "OK");
-            });
+            AnswerProjectDialog(texts => seen = texts);
 
             combo.SelectedIndex = comboIndex;
 
@@ -153,6 +144,43 @@ namespace PlantBatch.Tests
             Assert.Equal((ProjectType)comboIndex, ProjectUtilities.GetProjectType(expected));
             Assert.False(CloudCliConsole.IsReady(AppId));
         }
+
+        [Fact]
+        public void CollaborationProjectThatFailsToDownloadShowsTheErrorWithoutTheWaitForm()
+        {
+            // "Broken" comes first in the dialog's list and has no project file to download.
+            var broken = Serve("CloudDocumentService", "ACC", "Hub", "AccProj", "Broken");
+            File.Delete(Path.Combine(broken, "P.xml"));
+            var form = new MainForm();
+            form.Show();
+            string? error = null;
+            var waitFormOpen = false;
+            AnswerProjectDialog(_ => { });
+            Ui.WhenOpen(f => f.Text == "Error", f =>
+            {
+                error = string.Join("\n", Ui.All(f).Select(c => c.Text));
+                waitFormOpen = Application.OpenForms.Cast<Form>().Any(w => w.Visible && w.Text == PlantToolsResources.PlantCloud_DownloaingPlantProject);
+                Ui.Press(f, "OK");
+            });
+
+            Find<ImageComboBoxEdit>(form, "cmbProject").SelectedIndex = 1;
+
+            Assert.True(Ui.Pump(() => error != null, 30000));
+            Assert.Contains("no project file", error);
+            Assert.False(waitFormOpen);
+        }
+
+        /// <summary>Picks the first entry of each list of the ACC or Vault dialog once it is filled, as a user would, and presses OK.</summary>
+        private static void AnswerProjectDialog(Action<string> seen) => Ui.WhenOpen(f => f is OpenCollaborationProjectDialog or OpenVaultProjectDialog, dialog =>
+        {
+            foreach (var list in Ui.All(dialog).OfType<ListControl>())
+            {
+                Assert.True(Ui.Pump(() => list is ComboBox c ? c.Items.Count > 0 : ((ListBox)list).Items.Count > 0));
+                list.SelectedIndex = 0;
+            }
+            seen(string.Join("|", Ui.All(dialog).Select(c => c.Text)));
+            Ui.Press(dialog, "OK");
+        });
 
         [Fact]
         public void J13_ExecuteOnAnAccProjectChecksOutAndReportsTheDrawingHeldByAnother()

@@ -51,6 +51,35 @@ namespace PlantBatch.Tests
         }
 
         [Fact]
+        public void PendingStepEdits_SavedOnSwitchKeepTheClickedStepSelected_AndGoWithADeletedStep()
+        {
+            var name = "J12 pending " + Guid.NewGuid().ToString("N");
+            object? selectedAfterSwitch = null;
+            string? shownAfterSwitch = null;
+            ShowAndAct(new BatchConfigurationForm(), f =>
+            {
+                Edit(f, "txtBatchConfigName", name);
+                AddStep(f, "Alpha", "/bin/true");
+                AddStep(f, "Beta", "/bin/echo");
+                var list = (ListBox)Find(f, "listBatch");
+                MenuItem(f, "listBatch", "menuDeleteFromBatch").PerformClick();   // Beta, the step the editors show
+                Edit(f, "txtDescription", "Delta");                             // a new step, not yet added
+                using (Answer("Yes"))
+                    list.SelectedItem = "Alpha";
+                selectedAfterSwitch = list.SelectedItem;
+                shownAfterSwitch = Find(f, "txtDescription").Text;
+                Edit(f, "txtExecutable", "/bin/false");                         // edit Alpha, then delete it
+                MenuItem(f, "listBatch", "menuDeleteFromBatch").PerformClick();
+                Ui.Press(f, "OK");
+            });
+
+            Assert.Equal("Alpha", selectedAfterSwitch);
+            Assert.Equal("Alpha", shownAfterSwitch);
+            var saved = BatchConfigurationStorage.LoadConfigurations().Single(c => c.Name == name);
+            Assert.Equal(new[] { "Delta|/bin/echo" }, saved.Steps.Select(s => s.Description + "|" + s.Executable));
+        }
+
+        [Fact]
         public void DuplicateConfigurationName_IsRefusedWithItsMessage_AndNothingIsSaved()
         {
             var existing = "J12 dup " + Guid.NewGuid().ToString("N");

@@ -72,6 +72,19 @@ namespace PlantBatch.Tests
         }
 
         [Fact]
+        public void CommandLineDrawingNotInTheProject_IsNamedInTheWarning()
+        {
+            string? warning = null;
+            using var timer = Ui.WhenOpen(f => f is not MainForm, f => { warning = Texts(f); Ui.Press(f, "OK"); });
+            using var form = new MainForm();
+
+            form.ApplyCommandLineOptions(Options("/PLATFORM=NORMAL", "/PROJECT=" + NewProject(), "/CONFIG=c", "/CATEGORIES=PID", @"/DWGS=[PROJECTPATH]\PID\P9.dwg"));
+
+            Assert.True(Ui.Pump(() => warning != null));
+            Assert.Contains("P9.dwg", warning, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
         public void J4_CommandLineRun_Hidden_ExecutesWithoutMessagesAndCloses()
         {
             var project = NewProject();
@@ -147,17 +160,21 @@ namespace PlantBatch.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void RunBatchFile_RunsAutoCADStepWithEitherLauncherToTheEnd(bool hidden)
+        public void RunBatchFile_RunsAutoCADStepsWithEitherLauncherEachWithItsOwnScript(bool hidden)
         {
             var project = NewProject();
             var dir = Path.GetDirectoryName(project)!;
-            var configuration = new BatchConfiguration { Name = "Run", Steps = { new BatchStep { Executable = Acad, Arguments = "/b \"[ScriptFile]\"", ExecScript = "regen", RunInHiddenMode = hidden } } };
+            var configuration = new BatchConfiguration { Name = "Run", Steps =
+            {
+                new BatchStep { Executable = Acad, Arguments = "/b \"[ScriptFile]\"", ExecScript = "regen", RunInHiddenMode = hidden },
+                new BatchStep { Executable = Acad, Arguments = "/b \"[ScriptFile]\"", ExecScript = "zoom", RunInHiddenMode = hidden }
+            } };
             var service = new BatchExecutionService(new VariableResolver());
             var batchFile = service.PrepareBatchFile(configuration, project, new List<string>());
 
             service.RunBatchFile(batchFile, configuration, project);
 
-            Assert.Equal(new[] { $"acad.exe /b {dir}/PlantBatch.scr", "  regen" }, File.ReadAllLines(Path.Combine(dir, "acad.log")));
+            Assert.Equal(new[] { $"acad.exe /b {dir}/PlantBatch.scr", "  regen", $"acad.exe /b {dir}/PlantBatch2.scr", "  zoom" }, File.ReadAllLines(Path.Combine(dir, "acad.log")));
             File.Delete(batchFile);
         }
 
@@ -227,11 +244,11 @@ namespace PlantBatch.Tests
             form.ScheduleAutoExecute(!options.Hidden && !options.NoMessages);
             if (options.Hidden)
             {
-                // Under Mono, turning ShowInTaskbar off in Load recreates the window's handle and leaves a stale
+                // Under Mono, turning ShowInTaskbar off once shown recreates the window's handle and leaves a stale
                 // window that later gets mouse messages; the exception that raises makes Mono close every form and
-                // quit the next modal loop, breaking later tests. Turned off first, the Load below changes nothing.
+                // quit the next modal loop, breaking later tests. Turned off first, the Shown below changes nothing.
                 form.ShowInTaskbar = false;
-                form.Load += (_, _) => { form.Visible = false; form.ShowInTaskbar = false; form.WindowState = FormWindowState.Minimized; };
+                form.Shown += (_, _) => { form.ShowInTaskbar = false; form.WindowState = FormWindowState.Minimized; form.Visible = false; };
             }
             form.Show();
             return form;

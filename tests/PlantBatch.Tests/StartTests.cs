@@ -89,6 +89,20 @@ namespace PlantBatch.Tests
             Assert.Equal(exitCode, process.ExitCode);
         }
 
+        [Fact]
+        public void CommandLineRunThatFailsToStartExitsWithOne()
+        {
+            using var kept = new ConfigurationsFileKept();
+            Directory.CreateDirectory(Path.GetDirectoryName(BatchConfigurationStorage.ConfigurationPath)!);
+            File.WriteAllText(BatchConfigurationStorage.ConfigurationPath, "<BatchConfigurations><Batch");   // cut short
+            var project = TestProject.Create("Broken", new Dictionary<string, string[]>());
+
+            using var process = Start(NewFolder(), "/PLATFORM=NORMAL", "\"/PROJECT=" + project + "\"", "/CONFIG=c", "/NOMESSAGES", "/CLOSE");
+
+            Assert.True(process.WaitForExit(30000));
+            Assert.Equal(1, process.ExitCode);
+        }
+
         [Theory]
         [InlineData(new[] { "/FOO" }, "FOO")]
         [InlineData(new[] { "/PLATFORM=NORMAL", "/PROJECT" }, "/PROJECT")]
