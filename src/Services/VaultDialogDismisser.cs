@@ -277,8 +277,7 @@ public sealed class VaultDialogDismisser : IDisposable
         // elements, such as a label starting with "No", are passed over.
         foreach (var name in buttonNames)
         {
-            var match = dialog.FindAll(TreeScope.Descendants, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button))
-                .Cast<AutomationElement>().FirstOrDefault(b => SafeName(b).StartsWith(name, StringComparison.OrdinalIgnoreCase));
+            var match = FindDescendantByNamePrefix(dialog, name, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
             if (match is not null && TryInvokeOrSelect(match, name, dialogTitle))
             {
                 return true;
@@ -382,14 +381,15 @@ public sealed class VaultDialogDismisser : IDisposable
     /// Descendant search whose Name begins with the supplied prefix
     /// (case-insensitive). Vault/.NET UIA echoes RadioButton names with the
     /// keyboard-accelerator "&" stripped, so we match by prefix rather than
-    /// strict equality to be resilient to that quirk.
+    /// strict equality to be resilient to that quirk. A condition, when given, limits the
+    /// search to the descendants that meet it.
     /// </summary>
-    private static AutomationElement? FindDescendantByNamePrefix(AutomationElement root, string prefix)
+    private static AutomationElement? FindDescendantByNamePrefix(AutomationElement root, string prefix, System.Windows.Automation.Condition? condition = null)
     {
         try
         {
             // All descendants are scanned, not only direct children.
-            var all = root.FindAll(TreeScope.Descendants, System.Windows.Automation.Condition.TrueCondition);
+            var all = root.FindAll(TreeScope.Descendants, condition ?? System.Windows.Automation.Condition.TrueCondition);
             foreach (AutomationElement child in all)
             {
                 var name = SafeName(child);
